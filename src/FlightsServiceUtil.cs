@@ -79,13 +79,12 @@ namespace FlightsServiceLib
         public static NewOrderResponse orderdetailsToOrderResponse(NewOrderDetails newOrderDetails)
         {
             Order order = newOrderDetails.order;
-            // This factor is computed but the total below multiplies by order.Class directly.
             int flightpriceFactor =  FlightsDalUtil.getFlightPriceFactor(order.Class);
 
             NewOrderResponse res = new NewOrderResponse()
             {
                 OrderNumber = newOrderDetails.order.OrderNumber,
-                TotalPrice = newOrderDetails.orderPrice * order.Class * order.TicketsOrdered,
+                TotalPrice = newOrderDetails.orderPrice * flightpriceFactor * order.TicketsOrdered,
             };
 
             return res;
