@@ -23,7 +23,8 @@ namespace FlightsDAL
             get { return instance; }
         }
 
-        // Open the connection when first needed; relative paths resolve against this assembly's folder
+        // Open the connection when first needed; relative paths resolve against this assembly's folder.
+        // The one shared connection takes no part in the opening thread's ambient transaction.
         private SqliteConnection getConnection()
         {
             if (connection == null)
@@ -31,7 +32,7 @@ namespace FlightsDAL
                 string folder = Path.GetDirectoryName(typeof(FlightsDAO).Assembly.Location);
                 string dbPath = Path.Combine(folder, ConfigurationManager.AppSettings["DatabasePath"]);
                 bool isNew = !File.Exists(dbPath);
-                connection = new SqliteConnection("Data Source=" + dbPath);
+                connection = new SqliteConnection("Data Source=" + dbPath + ";Enlist=N");
                 connection.Open();
                 if (isNew)
                 {
