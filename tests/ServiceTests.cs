@@ -23,7 +23,9 @@ namespace FlightsServiceTests
         private static readonly string REST = SOAP + "/rest/";
         private static readonly DateTime MONDAY = new DateTime(2026, 12, 14);
 
-        private readonly ServiceHost[] hosts = FlightsServiceHost.Program.OpenHosts();
+        // Mono's ServiceHost leaves a TransactionScope on the thread that opens it, where a new database
+        // connection would trip over it: the hosts get a thread of their own
+        private readonly ServiceHost[] hosts = Task.Factory.StartNew(FlightsServiceHost.Program.OpenHosts, TaskCreationOptions.LongRunning).Result;
         private readonly IFlightsSoapService soap = new ChannelFactory<IFlightsSoapService>(new BasicHttpBinding(), SOAP).CreateChannel();
 
         public ServiceTests()
@@ -33,7 +35,7 @@ namespace FlightsServiceTests
 
         public void Dispose()
         {
-            FlightsServiceHost.Program.CloseHosts(hosts);
+            Task.Factory.StartNew(() => FlightsServiceHost.Program.CloseHosts(hosts), TaskCreationOptions.LongRunning).Wait();
         }
 
         // The status code and the body of a REST request
@@ -84,12 +86,11 @@ namespace FlightsServiceTests
             int orderNumber = CreateOrder("Ann");
             Assert.StartsWith("200", Send("GET", "Flights/1010"));
 
-            FlightsServiceHost.Program.CloseHosts(hosts);
+            Dispose();
             Assert.All(hosts, host => Assert.Equal(CommunicationState.Closed, host.State));
             Assert.Null(typeof(FlightsDAO).GetField("connection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(FlightsDAO.Instance));
-            // The order outlives the connection; Mono leaves a completed TransactionScope on the thread that
-            // opened the hosts, which a new connection would trip over
-            Assert.Equal("Ann", Task.Run(() => FlightsDAO.Instance.getOrder(orderNumber)).Result.CustomerName);
+            // The order outlives the connection
+            Assert.Equal("Ann", FlightsDAO.Instance.getOrder(orderNumber).CustomerName);
         }
 
         [Fact]
