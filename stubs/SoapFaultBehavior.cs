@@ -41,6 +41,8 @@ namespace FlightsServiceLib
             {
                 FaultCode code = new FaultCode("Client", "http://schemas.xmlsoap.org/soap/envelope/");
                 fault = Message.CreateMessage(version, MessageFault.CreateFault(code, faultException.Reason), faultException.Action);
+                // SOAP 1.1 without addressing carries no Action header, which Mono would add
+                fault.Headers.Action = null;
             }
         }
     }
